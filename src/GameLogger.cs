@@ -153,7 +153,10 @@ public class GameLogger : MonoBehaviour
                 // example, 200 entries in one second leave it at 180 with ignoreNum 20, and a
                 // quiet second after that brings it to 177.
                 if (WriteNumMin < 180)
+                {
                     WriteNumMin++;
+                    AppendToLogFile(mLogData.logType, mLogData.time + " " + mLogData.msg + "\n" + mLogData.stackTrace);
+                }
                 else
                     ignoreNum++;
             }
@@ -167,9 +170,10 @@ public class GameLogger : MonoBehaviour
                 mPool.Release(mLogData);
             }
 
+            // 超出预算跳过的条数记在 Log 文件里
             if (ignoreNum > 0)
             {
-               
+                AppendToLogFile((int)LogType.Log, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + ignoreNum + " log entries skipped");
             }
 
 
@@ -212,6 +216,18 @@ public class GameLogger : MonoBehaviour
         }
         m_LogQueue.Enqueue(logData);
         m_AllLogQueue.Enqueue(logData);
+    }
+
+    // 追加到 InitLog 建的该类型文件；写失败就丢弃（再记日志只会多一条）
+    private static void AppendToLogFile(int logType, string text)
+    {
+        try
+        {
+            File.AppendAllText(Path.Combine(AppConst.logPath, ((LogType)logType).ToString() + ".txt"), text + "\n");
+        }
+        catch (Exception)
+        {
+        }
     }
 
     private static void InstLogText(string str)

@@ -520,7 +520,7 @@ namespace LuaFramework {
 
                         byte[] fileData = www.bytes;
 
-                        if (isLuaFile) {
+                        if (isLuaFile && AppConst.XORKey != string.Empty) {
                             //解密异或
                             for (int i = 0, len = fileData.Length; i < len; i++)
                             {
