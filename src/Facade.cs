@@ -69,18 +69,6 @@ public class Facade
         }
     }
 
-    public void RemoveViewCommand(IView view, params string[] names)
-    {
-        foreach (string name in names)
-        {
-            List<IView> views;
-            if (m_Views.TryGetValue(name, out views))
-            {
-                views.Remove(view);
-            }
-        }
-    }
-
     public void SendMessageCommand(string name, object body = null)
     {
         IMessage message = new Message(name, body);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using LuaFramework;
 using UnityEngine;
@@ -171,14 +172,9 @@ namespace Tests
             typeof(AppFacade).GetField("_instance", all).SetValue(null, null);
         }
 
-        static string FindRepo()
+        static string FindRepo([CallerFilePath] string file = "")
         {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Game.csproj")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            return dir;
+            return Path.GetDirectoryName(Path.GetDirectoryName(file));
         }
 
         public static void Run(string file, string args)

@@ -50,17 +50,7 @@ namespace LuaFramework
         /// </summary>
         public static bool WriteAllText(string path, string text, bool overwrite)
         {
-            try
-            {
-                PrepareWrite(path, overwrite);
-                File.WriteAllText(path, text);
-                return true;
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("WriteAllText " + path + ": " + e.Message);
-                return false;
-            }
+            return writeBytesToFile(path, new UTF8Encoding(false).GetBytes(text), overwrite);
         }
 
         static void PrepareWrite(string path, bool overwrite)
