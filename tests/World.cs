@@ -79,6 +79,14 @@ namespace Tests
             Assert.True(StepUntil(() => Main != null && Main.m_LuaGame != null), "Lua never called GameInitOK");
         }
 
+        /// <summary>A second start of the game on the same data folder and settings.</summary>
+        public void Restart()
+        {
+            EngineHost.Reset();
+            ResetStatics();
+            Start();
+        }
+
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
@@ -177,6 +185,16 @@ namespace Tests
             return Path.GetDirectoryName(Path.GetDirectoryName(file));
         }
 
+        public static void CopyDir(string from, string to)
+        {
+            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string t = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(t));
+                File.Copy(f, t);
+            }
+        }
+
         public static void Run(string file, string args)
         {
             Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
@@ -199,7 +217,7 @@ namespace Tests
         public Cdn(string root)
         {
             Root = root;
-            Copy(Path.Combine(World.Repo, "stubs/cdn"), root);
+            World.CopyDir(Path.Combine(World.Repo, "stubs/cdn"), root);
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -257,13 +275,6 @@ namespace Tests
         public void Dispose()
         {
             m_Listener.Close();
-        }
-
-        static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-            foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
         }
     }
 }
