@@ -74,18 +74,7 @@ namespace Tests
 
         static T Add<T>(GameObject root, string path) where T : Component
         {
-            Transform t = root.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform c = t.Find(name);
-                if (c == null)
-                {
-                    c = new GameObject(name).transform;
-                    c.SetParent(t, false);
-                }
-                t = c;
-            }
-            return t.gameObject.AddComponent<T>();
+            return Player.Scene.Node(root, path).AddComponent<T>();
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Player
         }
 
         // Finds or makes each object along path under root.
-        static GameObject Node(GameObject root, string path)
+        public static GameObject Node(GameObject root, string path)
         {
             Transform t = root.transform;
             foreach (string name in path.Split('/'))

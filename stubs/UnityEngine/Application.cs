@@ -142,11 +142,9 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, "s:" + value); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
-        public static void SetInt(string key, int value) { Set(key, "i:" + value); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v); }
         public static bool HasKey(string key) { lock (s_lock) return Data.ContainsKey(key); }
-        public static void DeleteAll() { lock (s_lock) { Data.Clear(); Save(); } }
 
         public static void Save()
         {

@@ -66,7 +66,6 @@ namespace UnityEngine
             return new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
         }
 
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public class Material : Object
@@ -132,7 +131,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public class Collision

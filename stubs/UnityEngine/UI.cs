@@ -9,8 +9,6 @@ namespace UnityEngine.Events
     {
         UnityAction m_calls;
         public void AddListener(UnityAction call) { m_calls += call; }
-        public void RemoveListener(UnityAction call) { m_calls -= call; }
-        public void RemoveAllListeners() { m_calls = null; }
         public void Invoke() { if (m_calls != null) m_calls(); }
     }
 }
@@ -48,7 +46,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1;
     }
 

@@ -290,11 +290,6 @@ return E, cache, tb, def, plain, getp, get, dof, addp";
             return Call(hGetP, new object[] { name })[0] as LuaFunction;
         }
 
-        public LuaTable GetTable(string name)
-        {
-            return Call(hGetP, new object[] { name })[0] as LuaTable;
-        }
-
         // 模块表留在栈顶，null表示全局表
         public void BeginModule(string name)
         {
