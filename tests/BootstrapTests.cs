@@ -33,12 +33,17 @@ namespace Tests
             using (World w = new World())
             {
                 Directory.CreateDirectory(w.Res);
-                File.WriteAllText(w.Res + "Language.txt", "id\tCH\tTW\tEN\tJP\tXM\n47\ta\tb\tc\td\te\n");
+                File.WriteAllText(w.Res + "Language.txt", "id\tCH\tTW\tEN\tJP\tXM\n47\ta\tb\tc\td\te\n48\ta8\tb8\tc8\td8\te8\n50\ta0\tb0\tc0\td0\te0\n");
                 PlayerPrefs.SetString("Language", "EN");
+                Application.internetReachability = NetworkReachability.NotReachable;
                 w.Start();
                 Assert.NotNull(w.Main.m_GameManager); // read at once in Awake
                 Assert.Equal(3, AppConst.Language);
-                Assert.Equal("c", w.Lang(47));
+                // the first prompt already comes in the stored language
+                Assert.True(w.StepUntil(() => w.Prompt != null));
+                Assert.Equal("c", w.Prompt);
+                Assert.Equal("c0", w.Text(Title));
+                Assert.Equal("c8", w.Text(Button));
                 Assert.Equal("", w.Lang(900)); // the package table is not read
             }
         }

@@ -282,13 +282,19 @@ end";
         {
             using (World w = new World())
             {
-                // Made before the start: the label waits until Lua is bound, then asks it once.
+                // Made before the start: the labels wait until Lua is bound, then ask the sample game table once.
                 GameObject label = new GameObject("Label");
                 label.AddComponent<Text>();
                 label.AddComponent<LanguageSetting>().langueID = 12;
-                w.Boot("function Game.SetStringByCH(t, id) print('SetStringByCH', tostring(t), id) end");
+                GameObject cx = new GameObject("Cx");
+                cx.AddComponent<Text>();
+                LanguageSetting lcx = cx.AddComponent<LanguageSetting>();
+                lcx.tableType = TableType.Conf_LanguageByCX;
+                lcx.langueID = 7;
+                w.Boot();
                 w.Step(3);
-                Assert.Equal(new[] { "SetStringByCH\tLabel (UnityEngine.UI.Text)\t12" }, w.Logs.FindAll(l => l.StartsWith("SetStringByCH")));
+                Assert.Equal(new[] { "Game.SetStringByCH\tLabel (UnityEngine.UI.Text)\t12\t" + w.Lang(12) }, w.Logs.FindAll(l => l.StartsWith("Game.SetStringByCH")));
+                Assert.Equal(new[] { "Game.SetStringByCX\tCx (UnityEngine.UI.Text)\t7\t" + w.Lang(7) }, w.Logs.FindAll(l => l.StartsWith("Game.SetStringByCX")));
 
                 GameObject before = new GameObject("Before");
                 before.SetActive(false);
@@ -300,7 +306,7 @@ end";
                 Assert.Equal("确定", text.text);
                 Assert.Equal(w.Lang(7), text.text);
                 w.Step();
-                Assert.Single(w.Logs.FindAll(l => l.StartsWith("SetStringByCH")));
+                Assert.Single(w.Logs.FindAll(l => l.StartsWith("Game.SetStringByCH")));
             }
         }
     }

@@ -196,8 +196,17 @@ namespace Tests
             Assert.Equal(10, root.Count);
 
             JSONNode small = JSON.Parse("{\"a\":[1,\"b\\\"\"],\"c\":{}}");
-            Assert.Equal("{\"a\":[ 1, b\\\" ], \"c\":{}}", small.ToString());
-            Assert.Equal("{ \n   \"a\" : [ \n            1      , \n            b\\\"      \n   ], \n   \"c\" : { \n   }\n}", small.ToString(""));
+            Assert.Equal("{\"a\":[ \"1\", \"b\\\"\" ], \"c\":{}}", small.ToString());
+            Assert.Equal("{ \n   \"a\" : [ \n      \"1\", \n      \"b\\\"\"\n   ], \n   \"c\" : { \n   }\n}", small.ToString(""));
+            small["s"] = "he said \"hi\", then\nleft";
+            foreach (string text in new[] { small.ToString(), small.ToString("") })
+            {
+                JSONNode back = JSON.Parse(text);
+                Assert.Equal("he said \"hi\", then\nleft", back["s"].Value);
+                Assert.Equal("b\"", back["a"][1].Value);
+                Assert.Equal(2, back["a"].Count);
+                Assert.Equal(3, back.Count);
+            }
 
             Assert.Equal(new byte[] { 4, 5, 0, 0, 0 }, Ser(new JSONData("5")));
             Assert.Equal(7, Ser(new JSONData("2.5"))[0]);
@@ -267,18 +276,21 @@ namespace Tests
                 Directory.CreateDirectory(Path.Combine(src, "sub/deep"));
                 File.WriteAllText(Path.Combine(src, "a.txt"), "alpha");
                 File.WriteAllText(Path.Combine(src, "sub/deep/b.txt"), new string('b', 3000));
-                World.Run("bsdtar", "--format 7zip -cf \"" + arc + "\" -C \"" + src + "\" a.txt sub");
+                Directory.CreateDirectory(Path.Combine(src, "资源"));
+                File.WriteAllText(Path.Combine(src, "资源/说明.txt"), "说明");
+                World.Run("env", "LC_ALL=C.UTF-8 bsdtar --format 7zip -cf \"" + arc + "\" -C \"" + src + "\" a.txt sub 资源");
                 int[] progress = new int[1], total = new int[1];
                 Assert.Equal(0, Un7zip.doExtract7z(arc, out1, progress, total));
-                Assert.Equal(4, total[0]);
+                Assert.Equal(6, total[0]);
                 Assert.Equal(total[0], progress[0]);
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(out1, "a.txt")));
+                Assert.Equal("说明", File.ReadAllText(Path.Combine(out1, "资源/说明.txt")));
                 Assert.Equal(3000, File.ReadAllText(Path.Combine(out1, "sub/deep/b.txt")).Length);
 
-                Assert.NotEqual(0, Un7zip.doExtract7z(Path.Combine(w.Dir, "none.7z"), out1, new int[1], new int[1]));
+                Assert.Equal(1, Un7zip.doExtract7z(Path.Combine(w.Dir, "none.7z"), out1, new int[1], new int[1]));
                 byte[] bytes = File.ReadAllBytes(arc);
                 File.WriteAllBytes(arc, bytes.Take(bytes.Length / 2).ToArray());
-                Assert.NotEqual(0, Un7zip.doExtract7z(arc, Path.Combine(w.Dir, "out2"), new int[1], new int[1]));
+                Assert.Equal(2, Un7zip.doExtract7z(arc, Path.Combine(w.Dir, "out2"), new int[1], new int[1]));
             }
         }
     }

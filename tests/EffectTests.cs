@@ -80,6 +80,22 @@ namespace Tests
                 w.Step();
                 Assert.Equal(0, tr.childCount);
 
+                // With a stay of 0.8 s the number holds its height (the y path starts at 50 and
+                // rises from 0.3 s on) until 1.1 s, then rises before it expires at 1.5 s.
+                clock.Restart();
+                hud.HUDValueEdit(5, 0.8f, 2, 2, 0);
+                Transform num = tr.GetChild(0);
+                float top = 0;
+                w.Step();
+                Assert.True(w.StepUntil(() =>
+                {
+                    if (tr.childCount == 0) return true;
+                    if (clock.Elapsed.TotalSeconds < 1.0) Assert.Equal(50f, num.localPosition.y);
+                    top = Math.Max(top, num.localPosition.y);
+                    return false;
+                }, 4));
+                Assert.True(top > 60, top.ToString());
+
                 // Disabling clears; a disabled HUD adds nothing.
                 hud.HUDValueEdit(5, 0, 2, 2, 0);
                 hud.enabled = false;

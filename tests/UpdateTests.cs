@@ -169,7 +169,8 @@ namespace Tests
 
         static void Close(World w, bool tick)
         {
-            w.View.Find("xy_gonggao/center/chuangkou/Toggle").GetComponent<Toggle>().isOn = tick;
+            if (tick) w.Click("xy_gonggao/center/chuangkou/Toggle");
+            Assert.Equal(tick, w.View.Find("xy_gonggao/center/chuangkou/Toggle").GetComponent<Toggle>().isOn);
             w.Click(NoticeClose);
             Assert.True(w.StepUntil(() => w.Main.m_LuaGame != null));
             Assert.False(w.Shown(Notice));

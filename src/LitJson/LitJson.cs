@@ -299,7 +299,7 @@ namespace LitJson {
 
 
         public override string ToString(string aPrefix) {
-            return aPrefix + JSONNode.Escape(m_Data) + aPrefix;
+            return "\"" + JSONNode.Escape(m_Data) + "\"";
         } // End of ToString 
 
 

@@ -229,6 +229,7 @@ namespace LuaFramework
             SetCurseByValueType(hudfont, emValueType);
             hudfont.emCamp = emCamp;
             hudfont.stay = stayDuration;
+            hudfont.movementStart += stayDuration;
             mList.Sort(Comparison);
             emLastCamp = emCamp;
         }

@@ -160,13 +160,13 @@ namespace LuaFramework
             DontDestroyOnLoad(gameObject);
 
             #region 多语言设置
-            //解析多语言文件
-            ParseMultiLanguageList();
             // 5 only seeds the default language string. A stored "Language" setting replaces it on
             // the next line.
             AppConst.Language = 5;
             string defaultLang = LanguageSetting.GetLanguageTypeStr((LanguageType)AppConst.Language);
             AppConst.Language = (int)LanguageSetting.GetLanguageTypeByStr(Util.LoadStrInLocal("Language", defaultLang));
+            //解析多语言文件
+            ParseMultiLanguageList();
             #endregion
         }
 

@@ -59,9 +59,14 @@ namespace UnityEngine.UI
         public float value { get; set; }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public bool isOn { get; set; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler

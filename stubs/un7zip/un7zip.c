@@ -1,6 +1,7 @@
 /* Stand-in for the native un7zip library, over Debian's libarchive. */
 #include <archive.h>
 #include <archive_entry.h>
+#include <locale.h>
 #include <stdio.h>
 #include <string.h>
 
@@ -28,12 +29,12 @@ static int badPath(const char *p)
     return 0;
 }
 
-/* 返回 0 成功；1 打不开，2 归档损坏，3 非法路径，4 写入失败 */
-int extract7z(const char *src, const char *dstDir, int *progress, int *totalFiles)
+static int extract(const char *src, const char *dstDir, int *progress, int *totalFiles)
 {
     struct archive *a, *w;
     struct archive_entry *e;
     char path[4096];
+    const char *name;
     const void *buf;
     size_t size;
     la_int64_t off;
@@ -41,7 +42,7 @@ int extract7z(const char *src, const char *dstDir, int *progress, int *totalFile
 
     if ((a = open7z(src)) == NULL)
         return 1;
-    while ((r = archive_read_next_header(a, &e)) == ARCHIVE_OK)
+    while ((r = archive_read_next_header(a, &e)) == ARCHIVE_OK || r == ARCHIVE_WARN)
         n++;
     archive_read_free(a);
     if (r != ARCHIVE_EOF)
@@ -52,14 +53,15 @@ int extract7z(const char *src, const char *dstDir, int *progress, int *totalFile
         return 1;
     w = archive_write_disk_new();
     archive_write_disk_set_options(w, ARCHIVE_EXTRACT_TIME | ARCHIVE_EXTRACT_SECURE_SYMLINKS);
-    while (rc == 0 && (r = archive_read_next_header(a, &e)) == ARCHIVE_OK)
+    while (rc == 0 && ((r = archive_read_next_header(a, &e)) == ARCHIVE_OK || r == ARCHIVE_WARN))
     {
-        if (badPath(archive_entry_pathname(e)))
+        name = archive_entry_pathname(e);
+        if (name == NULL || badPath(name))
         {
             rc = 3;
             break;
         }
-        snprintf(path, sizeof path, "%s/%s", dstDir, archive_entry_pathname(e));
+        snprintf(path, sizeof path, "%s/%s", dstDir, name);
         archive_entry_set_pathname(e, path);
         if (archive_write_header(w, e) < ARCHIVE_WARN)
             rc = 4;
@@ -77,5 +79,21 @@ int extract7z(const char *src, const char *dstDir, int *progress, int *totalFile
         rc = 2;
     archive_read_free(a);
     archive_write_free(w);
+    return rc;
+}
+
+/* 返回 0 成功；1 打不开，2 归档损坏，3 非法路径，4 写入失败。
+   文件名在本线程的 UTF-8 locale 下转换，非 ASCII 名以 UTF-8 写盘（进程的 C locale 转不了） */
+int extract7z(const char *src, const char *dstDir, int *progress, int *totalFiles)
+{
+    locale_t utf8 = newlocale(LC_CTYPE_MASK, "C.UTF-8", (locale_t)0), old;
+    int rc;
+
+    if (utf8 == (locale_t)0)
+        return extract(src, dstDir, progress, totalFiles);
+    old = uselocale(utf8);
+    rc = extract(src, dstDir, progress, totalFiles);
+    uselocale(old);
+    freelocale(utf8);
     return rc;
 }

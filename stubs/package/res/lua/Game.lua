@@ -16,3 +16,5 @@ function Game.OnDragEnd(gesture) print("Game.OnDragEnd", gesture) end
 function Game.OnFingerDown(e) print("Game.OnFingerDown", e) end
 function Game.OnFingerUp(e) print("Game.OnFingerUp", e) end
 function Game.OnTriggerEnter(a, b) print("Game.OnTriggerEnter", a, b) end
+function Game.SetStringByCH(target, id) print("Game.SetStringByCH", target, id, LuaFramework.Main.Instance:GetLanguageString(id)) end
+function Game.SetStringByCX(target, id) print("Game.SetStringByCX", target, id, LuaFramework.Main.Instance:GetLanguageString(id)) end
