@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using LuaFramework;
 using UnityEngine;
 using Xunit;
@@ -219,17 +221,31 @@ namespace Tests
             {
                 EditConfig(w, s => s.Replace("\"IsAudit\"", "\"NoUncompress\": \"1\", \"IsAudit\""));
                 File.Copy(Path.Combine(World.Repo, "stubs/package/res/files.txt"), Path.Combine(w.App, "files.txt"));
-                byte[] bundle = { 1, 2, 3, 250 }, manifest = { 7, 8 };
-                File.WriteAllBytes(Path.Combine(w.App, Util.md5("lua/lua.unity3d")), bundle);
-                File.WriteAllBytes(Path.Combine(w.App, Util.md5("lua/lua.unity3d.manifest")), manifest);
+                string bundle = Path.Combine(w.App, Util.md5("lua/lua.unity3d")); // the Lua bundle: a zip of lua/
+                ZipFile.CreateFromDirectory(Path.Combine(World.Repo, "stubs/package/res/lua"), bundle);
+                File.WriteAllBytes(Path.Combine(w.App, Util.md5("lua/lua.unity3d.manifest")), new byte[] { 7, 8 });
                 w.Start();
-                Assert.True(w.StepUntil(() => File.Exists(w.Res + "update_files.txt")), string.Join("\n", w.Logs));
-                Assert.Equal(File.ReadAllText(Path.Combine(w.App, "files.txt")), File.ReadAllText(w.Res + "files.txt"));
-                Assert.Equal("1.0.0.1", File.ReadAllText(w.Res + "VersionCode.txt"));
-                Assert.Equal(bundle, File.ReadAllBytes(w.Res + "lua/lua.unity3d")); // empty XORKey: copied as is
-                Assert.Equal(manifest, File.ReadAllBytes(w.Res + "lua/lua.unity3d.manifest"));
-                Assert.False(File.Exists(w.Res + "lua/Main.lua")); // res1.data not unpacked
+                Assert.True(w.StepUntil(() => w.Shown("xy_gonggao")), string.Join("\n", w.Logs));
+                Assert.Equal(File.ReadAllBytes(bundle), File.ReadAllBytes(w.Res + "lua/lua.unity3d")); // empty XORKey: copied as is
+                Assert.Equal(new byte[] { 7, 8 }, File.ReadAllBytes(w.Res + "lua/lua.unity3d.manifest"));
+                Assert.Equal("1.0.0.2", File.ReadAllText(w.Res + "VersionCode.txt"));
+                Assert.Equal(new[] { "Game.lua", "lua.unity3d", "lua.unity3d.manifest" }, Array.ConvertAll(Directory.GetFiles(w.Res + "lua"), Path.GetFileName).OrderBy(f => f));
                 Assert.Null(w.Prompt);
+                w.Click("xy_gonggao/center/chuangkou/guanbi");
+                // Main.lua and ErrLogPart.lua from the bundle, Game.lua from the hot update
+                Assert.True(w.StepUntil(() => w.Main.m_LuaGame != null), string.Join("\n", w.Logs));
+                Assert.True(w.Logged("Main.lua: Main()"));
+                Assert.True(w.Logged("Game.OnInitOK\t1.0.0.2 (hot update)\ttrue\tfalse"));
+                Util.CallMethod("ErrLogPart", "OnHandleLog", "m", "s", 3);
+                Assert.True(w.Logged("ErrLogPart.OnHandleLog\t3\tm\ts"));
+
+                File.Delete(bundle);
+                w.Restart(); // neither copies nor downloads
+                Assert.True(w.StepUntil(() => w.Shown("xy_gonggao")), string.Join("\n", w.Logs));
+                Assert.Equal(1, w.Cdn.Count(GameLua));
+                w.Click("xy_gonggao/center/chuangkou/guanbi");
+                Assert.True(w.StepUntil(() => w.Main.m_LuaGame != null), string.Join("\n", w.Logs));
+                Assert.Equal(2, w.Logs.FindAll(l => l.StartsWith("Game.OnInitOK\t1.0.0.2 (hot update)")).Count);
             }
         }
 

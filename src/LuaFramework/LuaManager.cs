@@ -1,4 +1,6 @@
+using System.IO;
 using LuaInterface;
+using UnityEngine;
 
 namespace LuaFramework
 {
@@ -17,6 +19,13 @@ namespace LuaFramework
             LuaBinder.Bind(m_LuaState);
             DelegateFactory.Init();
             m_LuaState.AddSearchPath(Util.DataPath + "lua/");
+            // 拷贝分支的Lua包：散文件（热更新写入的）找不到的脚本再从包里读
+            string bundlePath = Util.DataPath + "lua/lua.unity3d";
+            if (AppConst.LuaBundleMode && File.Exists(bundlePath))
+            {
+                LuaFileUtils.Instance.beZip = true;
+                LuaFileUtils.Instance.AddSearchBundle("lua/lua.unity3d", AssetBundle.LoadFromFile(bundlePath));
+            }
             m_LuaState.DoFile("Main.lua");
             CallFunction("Main");
         }

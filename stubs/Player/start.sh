@@ -16,7 +16,11 @@ app=run/app/StreamingAssets
 rm -rf "$app"
 mkdir -p "$app" "$data"
 bsdtar --format 7zip -cf "$app/res1.data" -C stubs/package/res files.txt lua
-cp src/StreamingAssets/Language.txt stubs/package/VersionCode.txt "$app/"
+cp src/StreamingAssets/Language.txt stubs/package/VersionCode.txt stubs/package/res/files.txt "$app/"
+# the copy branch's Lua bundle (a zip of lua/) and its empty manifest, under the md5 names it asks for
+md5() { printf %s "$1" | md5sum | cut -d' ' -f1; }
+bsdtar --format zip -cf "$app/$(md5 lua/lua.unity3d)" -C stubs/package/res/lua $(ls stubs/package/res/lua)
+: > "$app/$(md5 lua/lua.unity3d.manifest)"
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 python3 -m http.server --bind 127.0.0.1 "$port" --directory stubs/cdn &
 server=$!

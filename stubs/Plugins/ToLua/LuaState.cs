@@ -11,7 +11,7 @@ namespace LuaInterface
     {
         // C#函数交给Lua时都经过chk：thunk返回(E, msg)表示出错，由Lua这一侧用error抛出（C#回调里不能longjmp）
         const string Boot = @"
-local log = ...
+local log, bundle = ...
 local E, cache = {}, setmetatable({}, {__mode = 'v'})
 function print(...)
   local t = table.pack(...)
@@ -21,6 +21,7 @@ end
 local rawget, rawequal, error = rawget, rawequal, error
 local function chk(a, ...) if rawequal(a, E) then error((...), 2) end return a, ... end
 local function wrap(f) return function(...) return chk(f(...)) end end
+bundle = wrap(bundle)
 local function find(m, o, k)
   while m do
     local v = rawget(m['.c'], k) if v ~= nil then return v end
@@ -49,10 +50,24 @@ local function plain(gc, ts) return {['.cs'] = true, __gc = gc, __tostring = wra
 local function tb(m) return debug.traceback(tostring(m), 2) end
 local function getp(n) local v = _G for p in n:gmatch('[^.]+') do if type(v) ~= 'table' then return nil end v = v[p] end return v end
 local function get(t, k) return t[k] end
+-- 模块名 a.b 对应包里的 a/b.lua：返回编译好的块（包里没有时为nil）和条目名
+local function bundled(n)
+  local f = n:gsub('%.', '/') .. '.lua'
+  local s = bundle(f)
+  return s and assert(load(s, '@' .. f)), f
+end
+table.insert(package.searchers, 3, function(n)
+  local c, f = bundled(n)
+  if c then return c, f end
+  return '\n\tno bundle entry ' .. f
+end)
 local function dof(n)
-  local p, e = package.searchpath((n:gsub('%.lua$', '')), package.path)
-  if not p then error(e, 0) end
-  return dofile(p)
+  n = n:gsub('%.lua$', '')
+  local p, e = package.searchpath(n, package.path)
+  if p then return dofile(p) end
+  local c = bundled(n)
+  if not c then error(e, 0) end
+  return c()
 end
 local function addp(p) package.path = p .. '?.lua;' .. package.path end
 return E, cache, tb, def, plain, getp, get, dof, addp";
@@ -81,7 +96,8 @@ return E, cache, tb, def, plain, getp, get, dof, addp";
             states[L.Handle] = this;
             if (L.LoadString(Boot, "tolua") != LuaStatus.OK) throw new LuaException(L.ToString(-1, false));
             L.PushCFunction(Thunk(Print));
-            if (L.PCall(1, 9, 0) != LuaStatus.OK)
+            L.PushCFunction(Thunk(ReadBundle));
+            if (L.PCall(2, 9, 0) != LuaStatus.OK)
                 throw new LuaException(L.ToString(-1, false));
             hAddPath = Ref(); hDoFile = Ref(); hGet = Ref(); hGetP = Ref();
             int plain = Ref();
@@ -102,6 +118,15 @@ return E, cache, tb, def, plain, getp, get, dof, addp";
             return 0;
         }
 
+        // 散文件之后，到LuaFileUtils的包里读脚本：字符串，没有时nil
+        static int ReadBundle(IntPtr p)
+        {
+            Lua l = Lua.FromIntPtr(p);
+            byte[] b = LuaFileUtils.Instance.ReadZipFile(ToLua.ToString(p, 1));
+            if (b == null) l.PushNil(); else l.PushBuffer(b);
+            return 1;
+        }
+
         public void Start() { }
 
         public void Dispose()
@@ -112,6 +137,7 @@ return E, cache, tb, def, plain, getp, get, dof, addp";
             try { L.Close(); }
             finally { closing = false; }
             states.Remove(h);
+            LuaFileUtils.Close();
             L = null;
             objs.Clear();
             ids.Clear();
