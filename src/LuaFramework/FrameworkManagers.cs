@@ -99,7 +99,7 @@ namespace LuaFramework
     }
 
     /// <summary>
-    /// 资源都是解压后的散文件（没有 AssetBundle），没有清单要加载，初始化立即完成
+    /// 资源都是散文件（只有Lua包是 AssetBundle，由 LuaManager 读），没有清单要加载，初始化立即完成
     /// </summary>
     public class ResourceManager : Manager
     {
