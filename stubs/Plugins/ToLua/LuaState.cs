@@ -59,7 +59,7 @@ end
 table.insert(package.searchers, 3, function(n)
   local c, f = bundled(n)
   if c then return c, f end
-  return '\n\tno bundle entry ' .. f
+  return 'no bundle entry ' .. f
 end)
 local function dof(n)
   n = n:gsub('%.lua$', '')
