@@ -88,7 +88,9 @@ public class TransMove : MonoBehaviour {
             }
             if (_parentSR != null)
             {
-                _inertia = _parentSR.inertia;
+                // A move still running has already turned inertia off, so its saved value stays.
+                if (!_isRunning)
+                    _inertia = _parentSR.inertia;
                 // Inertia stays off while moving so the scroll view does not drift against the
                 // move.
                 _parentSR.inertia = false;

@@ -13,7 +13,7 @@ public class WebMediatorMessage{
 
 		if(splitMessage.Length > 1){
 			foreach(string bigArg in splitMessage[1].Split(new char[] {'&'})){
-				string[] arg = bigArg.Split(new char[] {'='});
+				string[] arg = bigArg.Split(new char[] {'='}, 2);
 				// Keys are not unescaped, and a repeated key keeps its last value.
 				args[arg[0]] = arg.Length > 1 ? UnityEngine.WWW.UnEscapeURL(arg[1]) : string.Empty;
 			}

@@ -21,7 +21,8 @@ namespace Tests
         {
             using (World w = new World())
             {
-                File.AppendAllText(Path.Combine(w.App, "Language.txt"), "900\tch\ttw\ten\tjp\txm\n");
+                // CRLF, and an empty line that leaves only '\r'
+                File.AppendAllText(Path.Combine(w.App, "Language.txt"), "\r\n900\tch\ttw\ten\tjp\txm\r\n");
                 w.Start();
                 Assert.Null(w.Main.m_GameManager); // the package copy is read in a later frame
                 Assert.True(w.StepUntil(() => w.Main.m_GameManager != null));
@@ -35,7 +36,7 @@ namespace Tests
             using (World w = new World())
             {
                 Directory.CreateDirectory(w.Res);
-                File.WriteAllText(w.Res + "Language.txt", "id\tCH\tTW\tEN\tJP\tXM\n47\ta\tb\tc\td\te\n48\ta8\tb8\tc8\td8\te8\n50\ta0\tb0\tc0\td0\te0\n");
+                File.WriteAllText(w.Res + "Language.txt", "id\tCH\tTW\tEN\tJP\tXM\n47\ta\tb\tc\td\te\n\n  \n48\ta8\tb8\tc8\td8\te8\n50\ta0\tb0\tc0\td0\te0\n");
                 PlayerPrefs.SetString("Language", "EN");
                 Application.internetReachability = NetworkReachability.NotReachable;
                 w.Start();
@@ -74,12 +75,18 @@ namespace Tests
                 Application.internetReachability = NetworkReachability.NotReachable;
                 w.Start();
                 Assert.True(w.StepUntil(() => w.Prompt != null));
+                w.Click(Ok);
+                w.Click(Ok);
                 w.Step(5);
                 Assert.Equal(0, w.Cdn.Count("ServerConfig_v1.json"));
                 Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
                 w.Click(Ok);
                 Assert.Null(w.Prompt);
                 Assert.True(w.StepUntil(() => w.Cdn.Count("ServerConfig_v1.json") == 1));
+                // after three failures and a success, a later failure still offers a retry
+                Application.internetReachability = NetworkReachability.NotReachable;
+                Assert.True(w.StepUntil(() => w.Prompt != null));
+                Assert.Equal(w.Lang(47), w.Prompt);
             }
         }
 

@@ -137,10 +137,13 @@ namespace Tests
                 Assert.False(w.Logged("b.txt"));
 
                 watcher.Stop();
-                watcher.Start();
                 File.WriteAllText(dir + "c.unity3d", "x");
                 w.StepUntil(() => false, 0.5);
                 Assert.False(w.Logged("c.unity3d"));
+                watcher.Start(); // watches again after a stop
+                File.WriteAllText(dir + "d.unity3d", "x");
+                Assert.True(w.StepUntil(() => w.Logged("file Created:d.unity3d Progress: 37"), 5));
+                watcher.Stop();
 
                 new AssetBundleWatcher("scenes/a.unity3d").Start();
                 Assert.True(w.Logged("open fileWatcher faild"));

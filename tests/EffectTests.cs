@@ -179,6 +179,11 @@ namespace Tests
                 Assert.Equal(CameraClearFlags.SolidColor, glowCam.clearFlags);
                 Assert.NotNull(Graphics.LastBlitSource);
                 Assert.Null(Graphics.LastBlitDest);
+                // destroying the camera frees the glow texture and the blend material
+                UnityEngine.Object.Destroy(camGo);
+                w.Step(1);
+                Assert.True(mat == null);
+                Assert.Same(glow, RenderTexture.GetTemporary(270, 480));
             }
         }
 

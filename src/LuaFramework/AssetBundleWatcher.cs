@@ -74,8 +74,9 @@ namespace LuaFramework
             }
             watchState = false;
             fileWatcher.EnableRaisingEvents = false;
-            // fileWatcher is not cleared, so a later Start returns at its first check.
             fileWatcher.Dispose();
+            // Cleared so that a later Start opens a new watcher.
+            fileWatcher = null;
         }
     }
 }

@@ -586,6 +586,7 @@ namespace LuaFramework {
             try
             {
                 m_ServerConfig = new LitJson.JSONNode[4];
+                m_ServerInfoList.Clear();
                 LitJson.JSONNode serverInfo = LitJson.JSON.Parse(fileData);
                 foreach (LitJson.JSONNode tmpJson in serverInfo["VersionList"].AsArray)
                 {
@@ -1316,7 +1317,7 @@ namespace LuaFramework {
                 return;
             }
 
-            string fileData = File.ReadAllText(updateFilePath);
+            string[] fileData = File.ReadAllLines(updateFilePath);
             StreamWriter sw = File.AppendText(updateFilePath);
             foreach (ResourceData rd in downList)
             {

@@ -436,6 +436,8 @@ namespace LuaFramework
                 if (fDiff>hudfont.acTotalTime )
                 {
                     Delete(hudfont);
+                    // The next entry has moved into slot i.
+                    i--;
                     continue;
                 }
                 else

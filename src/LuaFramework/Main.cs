@@ -61,7 +61,8 @@ namespace LuaFramework
         public EnSDKType SDKType;
 
         /// <summary>
-        /// Counts failed connectivity checks. CheckNetWork compares it with m_NetCheckMaxTime.
+        /// Counts failed connectivity checks since the last success. CheckNetWork compares it with
+        /// m_NetCheckMaxTime.
         /// </summary>
         private int m_NetCheckTime;
 
@@ -279,8 +280,8 @@ namespace LuaFramework
         /// </summary>
         public void CheckNetWork(Callback callback)
         {
-            // With m_NetCheckMaxTime at 3, failures 1 to 3 show texts 47/48 and retry on confirm.
-            // From the 4th failure (count 4 > 3), texts 49/31 are shown and confirming quits.
+            // With m_NetCheckMaxTime at 3, failures 1 to 3 in a row show texts 47/48 and retry on
+            // confirm. From the 4th failure (count 4 > 3), texts 49/31 are shown and confirming quits.
             if (!Util.NetAvailable)
             {
                 m_NetCheckTime++;
@@ -310,6 +311,7 @@ namespace LuaFramework
             }
             else
             {
+                m_NetCheckTime = 0;
                 UpdateView.Instance.HideTooltip();
                 // The callback runs only once the network is reported available.
                 callback();
@@ -448,8 +450,12 @@ namespace LuaFramework
                         isFirstLine = false;
                         continue;
                     }
-                    // Unlike CopyLanguageTxt, this loop does not skip blank lines.
+                    // Like CopyLanguageTxt, this loop skips blank lines.
                     string sLine = line.Trim();
+                    if (String.IsNullOrEmpty(sLine))
+                    {
+                        continue;
+                    }
                     string[] subStr = sLine.Split(new string[] { "\t" }, StringSplitOptions.None);
                     Dictionary<string, string> langDic = new Dictionary<string, string>();
                     // Column i+1 holds language i, because column 0 is the id. A row with too few
@@ -487,6 +493,7 @@ namespace LuaFramework
             }
 
             string txt = System.Text.Encoding.UTF8.GetString(www.bytes);
+            www.Dispose();
             // Splitting on '\n' leaves a trailing '\r' on CRLF lines. The Trim below removes it.
             string[] lines = txt.Split(new char[] { '\n' });
             System.Array langTypes = Enum.GetValues(typeof(LanguageType));
@@ -494,7 +501,7 @@ namespace LuaFramework
             for (int i = 1; i < lines.Length; i++)
             {
                 string line = lines[i];
-                if (String.IsNullOrEmpty(line))
+                if (String.IsNullOrWhiteSpace(line))
                 {
                     continue;
                 }

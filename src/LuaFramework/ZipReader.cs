@@ -111,29 +111,32 @@ namespace LuaFramework {
             byte[] readBuffer = GetBuffer();
             int length;
 
-            while( true ) {
+            try {
+                while( true ) {
 
-                // Read returns 0 only at the end of the entry; each pass copies at most 2048
-                // bytes.
-                length = reader.Read( readBuffer, 0, readBuffer.Length );
+                    // Read returns 0 only at the end of the entry; each pass copies at most 2048
+                    // bytes.
+                    length = reader.Read( readBuffer, 0, readBuffer.Length );
 
-                if( length > 0 ) {
-                    ms.Write( readBuffer, 0, length );
-                } else {
-                    break;
+                    if( length > 0 ) {
+                        ms.Write( readBuffer, 0, length );
+                    } else {
+                        break;
+                    }
                 }
+
+                ms.Position = 0;
+                byte[] buffer = new byte[ms.Length];
+                ms.Read( buffer, 0, buffer.Length );
+
+                return buffer;
+            } finally {
+                // Resetting Position alone keeps the old length. After a 5000-byte file, a 3000-byte
+                // file would otherwise report Length 5000, so the stream is emptied here, also when
+                // a read throws.
+                ms.SetLength( 0 );
+                reader.Close();
             }
-
-            ms.Position = 0;
-            byte[] buffer = new byte[ms.Length];
-            ms.Read( buffer, 0, buffer.Length );
-
-            // Resetting Position alone keeps the old length. After a 5000-byte file, a 3000-byte
-            // file would otherwise report Length 5000, so the stream is emptied here.
-            ms.SetLength( 0 );
-            reader.Close();
-
-            return buffer;
         }
 
         public string ReadFileToString( string file ) {

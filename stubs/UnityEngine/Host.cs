@@ -117,6 +117,7 @@ namespace UnityEngine
             Graphics.LastBlitDest = null;
             Graphics.LastBlitMaterial = null;
             Graphics.BlitCount = 0;
+            RenderTexture.s_pool.Clear();
             Application.s_reach = null;
             Time.time = 0;
             Time.deltaTime = 0;

@@ -61,10 +61,18 @@ namespace UnityEngine
             this.format = format;
         }
 
+        // 释放的临时纹理进池, 同尺寸同格式的下一次 GetTemporary 取回
+        internal static readonly List<RenderTexture> s_pool = new List<RenderTexture>();
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
-            return new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
+            RenderTexture rt = s_pool.Find(t => t.width == width && t.height == height && t.depth == depthBuffer && t.format == format);
+            if (rt is null) return new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
+            s_pool.Remove(rt);
+            return rt;
         }
+
+        public static void ReleaseTemporary(RenderTexture temp) { if (!(temp is null) && !s_pool.Contains(temp)) s_pool.Add(temp); }
 
     }
 

@@ -22,6 +22,7 @@ namespace MYGame.Effect
         private Camera glowCam;
         private GameObject glowObj;
         private Material blendMaterial;
+        private RenderTexture glowRt;
 
 
         void Awake()
@@ -49,6 +50,18 @@ namespace MYGame.Effect
         {
         }
 
+        void OnDestroy()
+        {
+            if (glowRt != null)
+            {
+                RenderTexture.ReleaseTemporary(glowRt);
+            }
+            if (blendMaterial != null)
+            {
+                Destroy(blendMaterial);
+            }
+        }
+
 
         private void CheckAndCreateShader()
         {
@@ -69,7 +82,7 @@ namespace MYGame.Effect
 
             // The glow pass renders at a quarter of the screen in each dimension. For example, a
             // 1080x1920 screen gives a 270x480 texture, and integer division drops any remainder.
-            RenderTexture glowRt = RenderTexture.GetTemporary(Screen.width / 4, Screen.height / 4, 0, RenderTextureFormat.Default);
+            glowRt = RenderTexture.GetTemporary(Screen.width / 4, Screen.height / 4, 0, RenderTextureFormat.Default);
 
 
             glowCam = glowObj.AddComponent<Camera>();
