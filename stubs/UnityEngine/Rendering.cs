@@ -72,7 +72,7 @@ namespace UnityEngine
             return rt;
         }
 
-        public static void ReleaseTemporary(RenderTexture temp) { if (!(temp is null) && !s_pool.Contains(temp)) s_pool.Add(temp); }
+        public static void ReleaseTemporary(RenderTexture temp) { s_pool.Add(temp); }
 
     }
 
