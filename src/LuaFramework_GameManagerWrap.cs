@@ -104,8 +104,8 @@ public class LuaFramework_GameManagerWrap
 			// before GetServerConfig runs.
 			ToLua.CheckArgsCount(L, 2);
 			LuaFramework.GameManager gameManager = (LuaFramework.GameManager)ToLua.CheckObject<LuaFramework.GameManager>(L, 1);
-			string text = ToLua.CheckString(L, 2);
-			string s = gameManager.GetServerConfig(text);
+			string key = ToLua.CheckString(L, 2);
+			string s = gameManager.GetServerConfig(key);
 			// lua_pushstring with a null C# string pushes nil, so Lua should expect nil for a
 			// missing value.
 			LuaDLL.lua_pushstring(L, s);
@@ -165,11 +165,11 @@ public class LuaFramework_GameManagerWrap
 			// counts as true once the type check has passed.
 			if (num == 4 && TypeChecker.CheckTypes<string, string, bool>(L, 2))
 			{
-				LuaFramework.GameManager gameManager2 = (LuaFramework.GameManager)ToLua.CheckObject<LuaFramework.GameManager>(L, 1);
+				LuaFramework.GameManager gameManager = (LuaFramework.GameManager)ToLua.CheckObject<LuaFramework.GameManager>(L, 1);
 				string zip = ToLua.ToString(L, 2);
-				string path2 = ToLua.ToString(L, 3);
+				string path = ToLua.ToString(L, 3);
 				bool p = LuaDLL.lua_toboolean(L, 4);
-				System.Collections.IEnumerator o = gameManager2.UnzipWithPath(zip, path2, p);
+				System.Collections.IEnumerator o = gameManager.UnzipWithPath(zip, path, p);
 				ToLua.Push(L, o);
 				return 1;
 			}
@@ -188,9 +188,9 @@ public class LuaFramework_GameManagerWrap
 		{
 			ToLua.CheckArgsCount(L, 1);
 			// This member is static, so there is no self argument. Lua must call it with a dot,
-			// not a colon, passing only the path.
-			string path = ToLua.CheckString(L, 1);
-			System.Collections.Generic.Dictionary<string, LuaFramework.GameManager.ResourceData> resourceDataByFile = LuaFramework.GameManager.GetResourceDataByFile(path);
+			// not a colon, passing only the text of a files list.
+			string filesText = ToLua.CheckString(L, 1);
+			System.Collections.Generic.Dictionary<string, LuaFramework.GameManager.ResourceData> resourceDataByFile = LuaFramework.GameManager.GetResourceDataByFile(filesText);
 			// The dictionary goes to Lua as a userdata of this exact type, not as a Lua table. Lua
 			// code indexes it through the dictionary's own registered wrapper.
 			ToLua.PushSealed<System.Collections.Generic.Dictionary<string, LuaFramework.GameManager.ResourceData>>(L, resourceDataByFile);

@@ -42,9 +42,7 @@ public class UpdateView : MonoBehaviour
 
     void InitView()
     {
-        // This variable holds the DengLuZuJian child, not the gengxinneirong child whose widgets
-        // are looked up below.
-        Transform gengxinneirong = transform.Find("DengLuZuJian");
+        Transform dengLuZuJian = transform.Find("DengLuZuJian");
         transform.Find("shenhe").gameObject.SetActive(false);
         tishiKuang = transform.Find("TiShiKuangView");
         tishiKuang.gameObject.SetActive(false);
@@ -62,7 +60,7 @@ public class UpdateView : MonoBehaviour
         EventTriggerListener.Get(btnCancel).onClick = ToolTipBtnCancelClick;
 
         //更新界面
-        gengxinneirong.gameObject.SetActive(false);
+        dengLuZuJian.gameObject.SetActive(false);
         miaoshu = transform.Find("gengxinneirong/miaoshu").GetComponent<Text>();
         neirong = transform.Find("gengxinneirong/daxiao").GetComponent<Text>();
         jindu = transform.Find("gengxinneirong/FillArea").GetComponent<Slider>();

@@ -164,8 +164,8 @@ namespace LuaFramework {
         // 下载事件回调
         private System.Net.DownloadDataCompletedEventArgs downloadEventArgs;
 
-        // 是否下载完成
-        private bool isDownloading = true;
+        // 是否正在下载
+        private bool isDataDownloading = true;
 
         // 已下载大小
         private long bytesReceived = 0;
@@ -248,7 +248,7 @@ namespace LuaFramework {
                     return;
                 }
 
-                long cSize = currentDownLoadSize + GetDownLoadIngSize();
+                long cSize = currentDownLoadSize + GetDownLoadingSize();
                 float currentTime = Time.realtimeSinceStartup;
                 downloadStep.Add(new DownLoadStep(currentTime, cSize));
                 long oldSize = 0;
@@ -287,7 +287,7 @@ namespace LuaFramework {
 
         void downloadClient_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e) {
             downloadEventArgs = e;
-            isDownloading = false;
+            isDataDownloading = false;
         }
 
         IEnumerator DownloadData(string url, string name, Callback<string> callback, string progressTitle, bool isPreferenceIp, bool isRetry, bool canFail) {
@@ -300,7 +300,7 @@ namespace LuaFramework {
             for (int i = 0; i < 13; i++ )
             {
                 downloadEventArgs = null;
-                isDownloading = true;
+                isDataDownloading = true;
                 bytesReceived = 0;
                 progressPercentage = 0;
 
@@ -315,7 +315,7 @@ namespace LuaFramework {
                 downloadClient.CancelAsync();
                 downloadClient.DownloadDataAsync(new Uri(downUrl));
 
-                while (isDownloading)
+                while (isDataDownloading)
                 {
                     if (maxProgressPercentage < progressPercentage)
                     {
@@ -1332,7 +1332,7 @@ namespace LuaFramework {
             sw.Dispose();
         }
 
-        long GetDownLoadIngSize()
+        long GetDownLoadingSize()
         {
             long size = 0;
             foreach (KeyValuePair<string, DownLoadInfo> item in needDownloadFiles)
@@ -1455,9 +1455,9 @@ namespace LuaFramework {
 
         public string GetWebUrl() {
             string outEnv = "Android";
-            string webUrl = Util.LoadStrInLocal("ChangeWebUrl", string.Empty);
-            if(webUrl != string.Empty) {
-                AppConst.WebUrl = webUrl;
+            string changeWebUrl = Util.LoadStrInLocal("ChangeWebUrl", string.Empty);
+            if(changeWebUrl != string.Empty) {
+                AppConst.WebUrl = changeWebUrl;
             }
             
             string result = string.Format(AppConst.WebUrl, outEnv, isDebug ? "debug" : "release");
@@ -1467,10 +1467,10 @@ namespace LuaFramework {
         public string GetIpUrl()
         {
             string outEnv = "Android";
-            string IpUrl = Util.LoadStrInLocal("ChangeIpUrl", string.Empty);
-            if (IpUrl != string.Empty)
+            string changeIpUrl = Util.LoadStrInLocal("ChangeIpUrl", string.Empty);
+            if (changeIpUrl != string.Empty)
             {
-                AppConst.IpUrl = IpUrl;
+                AppConst.IpUrl = changeIpUrl;
             }
 
             string result = string.Format(AppConst.IpUrl, outEnv, isDebug ? "debug" : "release");
@@ -1478,13 +1478,13 @@ namespace LuaFramework {
         }
 
         public string GetWebUrl_Bak() {
-            string webUrl = GetServerConfig("BakWebUrl");
-            if (webUrl == string.Empty) {
+            string bakWebUrl = GetServerConfig("BakWebUrl");
+            if (bakWebUrl == string.Empty) {
                 return string.Empty;
             }
             string outEnv = "Android";
 
-            string result = string.Format(webUrl, outEnv, isDebug ? "debug" : "release");
+            string result = string.Format(bakWebUrl, outEnv, isDebug ? "debug" : "release");
             return result;
         }
 

@@ -226,7 +226,7 @@ namespace LuaFramework
             // None and Max leave the text empty, but the entry still lives for the full curve
             // time.
             hudfont.txtObj.text = strValue;
-            SetCurseByValueType(hudfont, emValueType);
+            SetCurveByValueType(hudfont, emValueType);
             hudfont.emCamp = emCamp;
             hudfont.stay = stayDuration;
             hudfont.movementStart += stayDuration;
@@ -234,9 +234,9 @@ namespace LuaFramework
             emLastCamp = emCamp;
         }
 
-        private void SetCurseByValueType(HudFont en, int nValueTYpe)
+        private void SetCurveByValueType(HudFont en, int nValueType)
         {
-            switch (nValueTYpe)
+            switch (nValueType)
             {
                 // -1 selects the Default set. BuffValue, Others, None and any value without its
                 // own case use the NormalDamage set.

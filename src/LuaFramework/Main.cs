@@ -77,7 +77,7 @@ namespace LuaFramework
         /// <summary>
         /// 获取GUI摄像机
         /// </summary>
-        public static Camera m_GuisCamera { get; private set; }
+        public static Camera m_GuiCamera { get; private set; }
 
         /// <summary>
         /// 获取Lua游戏实例数据
@@ -87,7 +87,7 @@ namespace LuaFramework
         /// <summary>
         /// 获取对象池管理器
         /// </summary>
-        public ObjectPoolManager m_ObjectPoolManage { get; private set; }
+        public ObjectPoolManager m_ObjectPoolManager { get; private set; }
 
         /// <summary>
         /// 获取游戏管理器
@@ -192,11 +192,11 @@ namespace LuaFramework
             #region 添加资源管理器
 
             //延时回调控制器
-            m_GuisCamera = transform.Find("GuiCamera").GetComponent<Camera>();
+            m_GuiCamera = transform.Find("GuiCamera").GetComponent<Camera>();
             gameObject.AddComponent<WaitingTimeToCallbak>();
 
             //对象管理器
-            m_ObjectPoolManage = gameObject.AddComponent<ObjectPoolManager>();
+            m_ObjectPoolManager = gameObject.AddComponent<ObjectPoolManager>();
 
             //日志管理器
             m_LoggerManager = gameObject.AddComponent<GameLogger>();

@@ -22,7 +22,7 @@ namespace LuaFramework
     internal class ResBuff : Base
     {
         private Dictionary<string, GameObject> mResList;
-        private Dictionary<string, UnityEngine.Object> mAssertList;
+        private Dictionary<string, UnityEngine.Object> mAssetList;
         private Dictionary<string, string> mABNameList;
         private List<string> mResKey;
         private int mMaxSize;
@@ -31,12 +31,12 @@ namespace LuaFramework
         {
             mMaxSize    = maxSize;
             mResList    = new Dictionary<string, GameObject>();
-            mAssertList = new Dictionary<string, UnityEngine.Object>(); 
+            mAssetList = new Dictionary<string, UnityEngine.Object>(); 
             mABNameList = new Dictionary<string, string>();
             mResKey     = new List<string>();
         }
 
-        public void AddRes(string key, GameObject res, UnityEngine.Object assertObj,string abName)
+        public void AddRes(string key, GameObject res, UnityEngine.Object assetObj,string abName)
         {
             // Re-adding a key keeps the first template and leaves its eviction order unchanged.
             if (mResList.ContainsKey(key))
@@ -47,9 +47,9 @@ namespace LuaFramework
             mResList[key] = res;
             mResKey.Add(key);
 
-            if(null != assertObj)
+            if(null != assetObj)
             {
-                mAssertList[key] = assertObj;
+                mAssetList[key] = assetObj;
             }
 
             if (abName != string.Empty)
@@ -120,12 +120,12 @@ namespace LuaFramework
                 // Only the template is destroyed; clones already handed out are separate objects.
                 UnityEngine.Object.DestroyImmediate(obj);
 
-                if(mAssertList.ContainsKey(key))
+                if(mAssetList.ContainsKey(key))
                 {
-                    UnityEngine.Object assertObj = mAssertList[key];
-                    mAssertList.Remove(key);
+                    UnityEngine.Object assetObj = mAssetList[key];
+                    mAssetList.Remove(key);
                     // Passing true is required for DestroyImmediate to destroy an asset.
-                    UnityEngine.Object.DestroyImmediate(assertObj,true);
+                    UnityEngine.Object.DestroyImmediate(assetObj,true);
                 }
 
                 // Only the bundle name entry is dropped; no bundle is unloaded here.

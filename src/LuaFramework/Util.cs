@@ -192,7 +192,7 @@ namespace LuaFramework
 
         public static ObjectPoolManager GetObjectPoolManager()
         {
-            return Main.Instance == null ? null : Main.Instance.m_ObjectPoolManage;
+            return Main.Instance == null ? null : Main.Instance.m_ObjectPoolManager;
         }
     }
 

@@ -164,7 +164,7 @@ namespace LuaFramework {
     /// </summary>
     public class WWWZip : CustomYieldInstruction, IDisposable {
 
-        string terror;
+        string errorText;
         bool isDone = false;
         byte[] filedata = null;
 
@@ -175,7 +175,7 @@ namespace LuaFramework {
 			// On failure error is set and isDone is true, but filedata stays null. Read text only
 			// when error is null.
 			if(zipReader == null || !zipReader.Opened()){
-				terror = "zipfile not loaded";              //  zip加载失败，未找到file
+				errorText = "zipfile not loaded";              //  zip加载失败，未找到file
 				isDone = true;
 				return;
 			}
@@ -184,7 +184,7 @@ namespace LuaFramework {
 			ZipEntry ze = null;
 			
 			if(zipReader == null || (ze = zipFile.GetEntry( filename )) == null ) {
-				terror = "entry not found";             //  zip中未找到file实体
+				errorText = "entry not found";             //  zip中未找到file实体
 				isDone = true;
 				return;
 			}
@@ -225,7 +225,7 @@ namespace LuaFramework {
 		/// Only drops this object's references; the ZipReader stays open.
 		/// </summary>
 		public void Dispose(){
-			terror = null;
+			errorText = null;
 			filedata = null;
         }
 
@@ -239,7 +239,7 @@ namespace LuaFramework {
 
 
 		public string error { 
-            get { return terror; } 
+            get { return errorText; } 
         }
 
 
