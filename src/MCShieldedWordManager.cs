@@ -46,9 +46,9 @@ public class MCShieldedWordManager
 
         for (int i = 0; i < totalWord.Length; i++)
         {
-            // When AppConst.Language is 3, a single-space entry is skipped so spaces are never
+            // When AppConst.Language is EN, a single-space entry is skipped so spaces are never
             // masked.
-            if (LuaFramework.AppConst.Language == 3 && totalWord[i] == " ")
+            if (LuaFramework.AppConst.Language == (int)LuaFramework.LanguageType.EN && totalWord[i] == " ")
                 continue;
 
             string str = totalWord[i];

@@ -282,7 +282,7 @@ namespace LuaFramework {
 
         void downloadClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e) {
             bytesReceived = e.BytesReceived;
-            progressPercentage = ((float)bytesReceived) / ((float)e.TotalBytesToReceive);
+            progressPercentage = (float)bytesReceived / e.TotalBytesToReceive;
         }
 
         void downloadClient_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e) {
@@ -390,7 +390,7 @@ namespace LuaFramework {
         IEnumerator CheckGameVersion() {
             Util.PostOssWeb_StartProgress(21);
             // 通过web读取一个json默认配置文件
-            GetWebUrlFileData(webUrl, "ServerConfig_v1.json", delegate (string fileData) {
+            GetWebUrlFileData(webUrl, AppConst.ServerConfigName, delegate (string fileData) {
                 if (!ParseJsonData(fileData)) {
                     return;
                 }
@@ -463,7 +463,7 @@ namespace LuaFramework {
 
         IEnumerator CheckEnvironment() {
             Util.PostOssWeb_StartProgress(23);
-            string mainFilePath = Util.DataPath + "VersionCode.txt";
+            string mainFilePath = Util.DataPath + AppConst.VersionFileName;
 
             if(AppConst.TestNoZip) {
                 string version = FileTool.readAllText(mainFilePath, null);
@@ -489,7 +489,7 @@ namespace LuaFramework {
                     UpdateView.Instance.UpdateDescribe(Main.Instance.GetLanguageString(14));
                     UpdateView.Instance.SetProgressAndContentState(false);
 
-                    string from = Util.AppContentPath() + "VersionCode.txt";
+                    string from = Util.AppContentPath() + AppConst.VersionFileName;
                     string temp = Util.DataPath + "temp";
                     yield return StartCoroutine(CopyFile(from, temp, string.Empty, string.Empty));
                     if(!resultCopyFile) {
@@ -503,7 +503,7 @@ namespace LuaFramework {
                 else {
                     FileTool.createDirectory(Util.DataPath);
                     //资源文件
-                    string[] copyFiles = { "files.txt", "VersionCode.txt", "lua/lua.unity3d", "lua/lua.unity3d.manifest" };
+                    string[] copyFiles = { AppConst.FilesName, AppConst.VersionFileName, "lua/lua.unity3d", "lua/lua.unity3d.manifest" };
                     foreach (string copyFile in copyFiles) {
                         bool isLuaFile = copyFile.StartsWith("lua");
                         string copyFileName = isLuaFile ? Util.md5(copyFile+AppConst.XORKey):copyFile;
@@ -531,7 +531,7 @@ namespace LuaFramework {
                         FileTool.writeBytesToFile(Util.DataPath + copyFile, fileData, true);
                     }
 
-                    string version = FileTool.readAllText(Util.DataPath + "VersionCode.txt", null);  //安装包携带的版本号
+                    string version = FileTool.readAllText(Util.DataPath + AppConst.VersionFileName, null);  //安装包携带的版本号
                     UpdateView.Instance.UpdateResVersionCode(version);
                     File.Create(Util.DataPath + updateFilesFileName).Dispose();
                     if (GetServerConfig("IsAudit") == "1")
@@ -660,7 +660,7 @@ namespace LuaFramework {
             if (!AppConst.TestNoZip) {
                 //读取安装包携带的资源版本
                 string tempFile = Util.DataPath + "tempVersionCode.txt";
-                yield return StartCoroutine(CopyFile(Util.AppContentPath() + "VersionCode.txt", tempFile, Main.Instance.GetLanguageString(36), string.Empty));
+                yield return StartCoroutine(CopyFile(Util.AppContentPath() + AppConst.VersionFileName, tempFile, Main.Instance.GetLanguageString(36), string.Empty));
                 if(!resultCopyFile) {
                     yield break;
                 }
@@ -714,7 +714,7 @@ namespace LuaFramework {
             StartCoroutine(CompareAndGetNewerVersion(version));
         }
         void GetLocalBadFiles(HashSet<string> badFiles) {
-            string resUrl = Util.DataPath + "files.txt";
+            string resUrl = Util.DataPath + AppConst.FilesName;
             string cacheFileText = FileTool.readAllText(resUrl, null);
             Dictionary<string, ResourceData> localDataDic = GetResourceDataByFile(cacheFileText);
             HashSet<string> developFiles = new HashSet<string>();
@@ -900,7 +900,7 @@ namespace LuaFramework {
                 watcher.Start();
             }
             
-            if (!WriteTextFiles(Util.DataPath + "VersionCode.txt", version)) {
+            if (!WriteTextFiles(Util.DataPath + AppConst.VersionFileName, version)) {
                 yield break;
             }
 
@@ -1103,9 +1103,9 @@ namespace LuaFramework {
                     return;
                 }
 
-                GetWebUrlFileData(webUrl, webVersion + "/files.txt", delegate (string fileData) {
+                GetWebUrlFileData(webUrl, webVersion + "/" + AppConst.FilesName, delegate (string fileData) {
                     UpdateView.Instance.UpdateDescribe(Main.Instance.GetLanguageString(21));
-                    string resUrl = Util.DataPath + "files.txt";
+                    string resUrl = Util.DataPath + AppConst.FilesName;
                     string cacheFileText = FileTool.readAllText(resUrl, null);
                     if (AppConst.TestForceUpdate)
                     {
@@ -1170,8 +1170,7 @@ namespace LuaFramework {
             Debug.Log("====================开始下载资源=====================");
             SDKUtil.SendMsg2SDK(enSDKOperateType.enOperateType_InstallStart);
 
-            string isMatch = GetServerConfig("NoMatchMd5");
-            isMatchMd5 = isMatch != "1";
+            isMatchMd5 = GetServerConfig("NoMatchMd5") != "1";
             bool hasDllFile = false;
             RecordUpdateFile(downList);
             
@@ -1216,7 +1215,7 @@ namespace LuaFramework {
             yield return new WaitForEndOfFrame();
 
             //下载完成
-            if (!WriteTextFiles(Util.DataPath + "files.txt", fileData)) {
+            if (!WriteTextFiles(Util.DataPath + AppConst.FilesName, fileData)) {
                 yield break;
             }
 
@@ -1241,10 +1240,9 @@ namespace LuaFramework {
 
         void BeginDownload(string url, string file, int errNum)
         {
-            object[] arrayList = new object[] { url, file, errNum };
             ThreadEvent ev = new ThreadEvent();
             ev.Key = "UpdateDownload";
-            ev.evParams.AddRange(arrayList);
+            ev.evParams.AddRange(new object[] { url, file, errNum });
             ev.callBackFunc = OnThreadCompleted;
             LuaHelper.GetThreadManager().AddEvent(ev);
         }
@@ -1352,7 +1350,7 @@ namespace LuaFramework {
             if (webVersion!= string.Empty && webVersion != "0") {
                 UpdateView.Instance.UpdateDescribe(Main.Instance.GetLanguageString(22));
                 UpdateView.Instance.UpdateResVersionCode(webVersion);
-                string outPath = Util.DataPath + "VersionCode.txt";
+                string outPath = Util.DataPath + AppConst.VersionFileName;
                 if (!WriteTextFiles(outPath, webVersion)) {
                     return;
                 }
@@ -1439,10 +1437,8 @@ namespace LuaFramework {
 
         public void OnInitOK() {
             Util.PostOssWeb_StartProgress(100);
-            bool splashOnce = false;
+            bool splashOnce = true;
             bool restart = false;
-
-            splashOnce = true;
 
             if (CallLuaString != string.Empty)
             {
@@ -1460,8 +1456,7 @@ namespace LuaFramework {
                 AppConst.WebUrl = changeWebUrl;
             }
             
-            string result = string.Format(AppConst.WebUrl, outEnv, isDebug ? "debug" : "release");
-            return result;
+            return string.Format(AppConst.WebUrl, outEnv, isDebug ? "debug" : "release");
         }
 
         public string GetIpUrl()
@@ -1473,8 +1468,7 @@ namespace LuaFramework {
                 AppConst.IpUrl = changeIpUrl;
             }
 
-            string result = string.Format(AppConst.IpUrl, outEnv, isDebug ? "debug" : "release");
-            return result;
+            return string.Format(AppConst.IpUrl, outEnv, isDebug ? "debug" : "release");
         }
 
         public string GetWebUrl_Bak() {
@@ -1484,8 +1478,7 @@ namespace LuaFramework {
             }
             string outEnv = "Android";
 
-            string result = string.Format(bakWebUrl, outEnv, isDebug ? "debug" : "release");
-            return result;
+            return string.Format(bakWebUrl, outEnv, isDebug ? "debug" : "release");
         }
 
         void Test_LogError(object message) {

@@ -161,9 +161,9 @@ namespace LuaFramework
             DontDestroyOnLoad(gameObject);
 
             #region 多语言设置
-            // 5 only seeds the default language string. A stored "Language" setting replaces it on
+            // XM only seeds the default language string. A stored "Language" setting replaces it on
             // the next line.
-            AppConst.Language = 5;
+            AppConst.Language = (int)LanguageType.XM;
             string defaultLang = LanguageSetting.GetLanguageTypeStr((LanguageType)AppConst.Language);
             AppConst.Language = (int)LanguageSetting.GetLanguageTypeByStr(Util.LoadStrInLocal("Language", defaultLang));
             //解析多语言文件
@@ -187,7 +187,7 @@ namespace LuaFramework
             // added.
             Screen.orientation = ScreenOrientation.Portrait;
             Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
-            Application.targetFrameRate = 30;
+            Application.targetFrameRate = AppConst.GameFrameRate;
 
             #region 添加资源管理器
 
@@ -431,7 +431,7 @@ namespace LuaFramework
         /// </summary>
         void ParseMultiLanguageList()
         {
-            string configFile = Util.DataPath + "Language.txt";
+            string configFile = Util.DataPath + AppConst.LanguageTxt;
             if (FileTool.isExistFile(configFile) == false)
             {
                 StartCoroutine(CopyLanguageTxt());
@@ -486,7 +486,7 @@ namespace LuaFramework
         System.Collections.IEnumerator CopyLanguageTxt()
         {
             //www方式加载安卓APK包里面资源路径它会自动识别
-            WWW www = new WWW(Util.AppContentPath() + "Language.txt");
+            WWW www = new WWW(Util.AppContentPath() + AppConst.LanguageTxt);
             while (!www.isDone)
             {
                 yield return new WaitForEndOfFrame();
