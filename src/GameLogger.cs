@@ -35,8 +35,7 @@ public class GameLogger : MonoBehaviour
     {
         get
         {
-            string temp = isShow ? "Close" : "Show";
-            return temp;
+            return isShow ? "Close" : "Show";
         }
         
     }
@@ -65,8 +64,7 @@ public class GameLogger : MonoBehaviour
                 {
                     try
                     {
-                       FileStream s= File.Create(fullPath);
-                       s.Dispose();
+                       File.Create(fullPath).Dispose();
                     }
                     catch (Exception ex)
                     {

@@ -173,29 +173,29 @@ public class WaitingTimeToCallbak : MonoBehaviour
         {
             yield break;
         }
-        TimerData m_Event = mEventDict[eventId];
+        TimerData timerData = mEventDict[eventId];
         // Real-time wait, unaffected by Time.timeScale.
-        yield return new WaitForSecondsRealtime(m_Event.m_WaitTime);
+        yield return new WaitForSecondsRealtime(timerData.m_WaitTime);
         // The timer may have been removed during the wait, so nothing is called.
         if (!mEventDict.ContainsKey(eventId))
         {
             yield break;
         }
-        if (m_Event.m_LuaFunc != null)
+        if (timerData.m_LuaFunc != null)
         {
-            m_Event.m_LuaFunc.Call(m_Event.m_LuaTable, m_Event.m_LuaData);
-            m_Event.m_CallTimes--;
-            if (!m_Event.m_Loop && m_Event.m_CallTimes <= 0)
+            timerData.m_LuaFunc.Call(timerData.m_LuaTable, timerData.m_LuaData);
+            timerData.m_CallTimes--;
+            if (!timerData.m_Loop && timerData.m_CallTimes <= 0)
             {
                 // Cleared before release so the pooled object holds no Lua references. The local
                 // eventId still identifies the entry after Clear sets m_EventId to 0.
-                m_Event.Clear();
-                LuaFramework.LuaHelper.GetObjectPoolManager().Release<TimerData>(m_Event);
+                timerData.Clear();
+                LuaFramework.LuaHelper.GetObjectPoolManager().Release<TimerData>(timerData);
                 mEventDict.Remove(eventId);
             }
-            else if (m_Event.m_Loop || m_Event.m_CallTimes > 0)
+            else if (timerData.m_Loop || timerData.m_CallTimes > 0)
             {
-                StartCoroutine(TimeCoroutine(m_Event.m_EventId));
+                StartCoroutine(TimeCoroutine(timerData.m_EventId));
             }
         }
         yield return 0;

@@ -114,7 +114,7 @@ namespace LuaFramework
         {
             HudFont en = new HudFont(this.transform, mTextPrefab);
 
-            (en.txtObj as UnityEngine.Object).name = counter.ToString();
+            en.txtObj.name = counter.ToString();
             // Runs before the new entry is added, so only older numbers are shifted.
             SeparateHudFont();
             mList.Add(en);
@@ -473,7 +473,7 @@ namespace LuaFramework
 
         public HudFont(Transform parent, GameObject textPrefab)
         {
-            objHud = GameObject.Instantiate(textPrefab) as GameObject;
+            objHud = GameObject.Instantiate(textPrefab);
             objHud.SetActive(true);
             objHud.transform.SetParent(parent);
             // Needs a layer named "UI" in the project.

@@ -131,7 +131,6 @@ namespace LuaFramework
                 // Only the bundle name entry is dropped; no bundle is unloaded here.
                 if(mABNameList.ContainsKey(key))
                 {
-                    string abName = mABNameList[key];
                     mABNameList.Remove(key);
                 }
             }
@@ -190,9 +189,7 @@ namespace LuaFramework
             if (mResList.ContainsKey(key))
             {
                 // Every call returns a new Sprite copy.
-                Sprite obj = UnityEngine.Object.Instantiate(mResList[key]);
-
-                return obj;
+                return UnityEngine.Object.Instantiate(mResList[key]);
             }
 
             return null;

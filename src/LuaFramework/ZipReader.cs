@@ -50,7 +50,7 @@ namespace LuaFramework {
         }
 
         public bool Opened() {
-            return (null == zipFile) ? false : true;
+            return null != zipFile;
         }
 
         public bool Exists( string file ) {
@@ -60,7 +60,7 @@ namespace LuaFramework {
             } else {
                 // ignoreCase is true, so a name that differs only in letter case still counts as
                 // present; -1 means no match.
-                return (zipFile.FindEntry( file, true ) == -1) ? false : true;
+                return zipFile.FindEntry( file, true ) != -1;
             }
         }
 
